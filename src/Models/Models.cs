@@ -73,8 +73,8 @@ namespace Common.Models
             {
                 switch (networkType)
                 {
-                    case NetworkType.INTERNAL_TEST:
-                    case NetworkType.INTERNAL_LIVE:
+                    case NetworkType.Pilot:
+                    case NetworkType.Lab:
                         return "https://acceptance.voiceportal.example/vos-proxy";
                     default:
                         return "https://voiceportal.example/vos-proxy";
