@@ -58,13 +58,13 @@ namespace VoicePortal
                 try
                 {
                     context.Response.StatusCode = Answer(context.Request, folder);
+                    context.Response.Close();
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine(e);
-                    context.Response.StatusCode = 500;
+                    Console.WriteLine(e.Message);
+                    context.Response.Abort();
                 }
-                context.Response.Close();
             }
         }
 
