@@ -1,5 +1,4 @@
 using System;
-using Common.Encryption;
 using Xunit;
 
 namespace Common.Tests
