@@ -148,6 +148,7 @@ namespace Common
             }
             catch
             {
+                _logFileName = null;
             }
         }
 

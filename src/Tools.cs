@@ -138,11 +138,14 @@ namespace Common
             string result = string.Empty;
             try
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem");
-                foreach (ManagementObject os in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem"))
+                using (ManagementObjectCollection osList = searcher.Get())
                 {
-                    result = os["Caption"].ToString();
-                    break;
+                    foreach (ManagementObject os in osList)
+                    {
+                        result = os["Caption"].ToString();
+                        break;
+                    }
                 }
             }
             catch (System.Exception e)
@@ -161,18 +164,20 @@ namespace Common
         {
             var machineName = Environment.MachineName; //Or IP   
 
-            var localMachine = new DirectoryEntry("WinNT://" + machineName);
-
-            var admGroup = localMachine.Children.Find("administrators", "group");
-
-            object members = admGroup.Invoke("members", null);
-
-            foreach (object groupMember in (System.Collections.IEnumerable)members)
+            using (var localMachine = new DirectoryEntry("WinNT://" + machineName))
+            using (var admGroup = localMachine.Children.Find("administrators", "group"))
             {
-                DirectoryEntry member = new DirectoryEntry(groupMember);
-                if (member.Name == name)
+                object members = admGroup.Invoke("members", null);
+
+                foreach (object groupMember in (System.Collections.IEnumerable)members)
                 {
-                    return true;
+                    using (DirectoryEntry member = new DirectoryEntry(groupMember))
+                    {
+                        if (member.Name == name)
+                        {
+                            return true;
+                        }
+                    }
                 }
             }
 
@@ -211,8 +216,9 @@ namespace Common
             {
                 System.Diagnostics.Process.Start("votel:" + phone);
             }
-            catch
+            catch (Exception e)
             {
+                Logger.LogError(e);
             }
 
 

@@ -162,10 +162,11 @@ namespace Common.Models
             string filePath = string.IsNullOrEmpty(_logFileName) ? Logger.LogFilePathAndName : Path.Combine(Logger.AppDataPath, _logFileName);
             if (!string.IsNullOrEmpty(filePath))
             {
-                ZipFile zip = new ZipFile();
-                zip.AddFile(filePath, "");
-                zip.Save(filePath + ".zip");
-                zip.Dispose();
+                using (ZipFile zip = new ZipFile())
+                {
+                    zip.AddFile(filePath, "");
+                    zip.Save(filePath + ".zip");
+                }
 
                 return System.IO.File.ReadAllBytes(filePath + ".zip");
             }

@@ -34,7 +34,7 @@ namespace Common.RegistryOperations
 
         public static void StoreRefreshToken(byte[] refreshToken)
         {
-            using (var registryKey = Registry.CurrentUser.OpenSubKey(@"Software\zaltatro Virtual Office\Outlook", true))
+            using (var registryKey = Registry.CurrentUser.CreateSubKey(@"Software\zaltatro Virtual Office\Outlook"))
             {
                 registryKey.SetValue("RefreshToken", refreshToken, RegistryValueKind.Binary);
             }
@@ -44,7 +44,7 @@ namespace Common.RegistryOperations
         {
             using (var registryKey = Registry.CurrentUser.OpenSubKey(@"Software\zaltatro Virtual Office\Outlook", true))
             {
-                registryKey.DeleteValue("RefreshToken");
+                registryKey?.DeleteValue("RefreshToken", false);
             }
         }
 
@@ -52,7 +52,7 @@ namespace Common.RegistryOperations
         {
             using (var registryKey = Registry.CurrentUser.OpenSubKey(@"Software\zaltatro Virtual Office\Outlook"))
             {
-                var refreshToken = registryKey.GetValue("RefreshToken");
+                var refreshToken = registryKey?.GetValue("RefreshToken");
 
                 if (refreshToken != null)
                 {

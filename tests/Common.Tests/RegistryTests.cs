@@ -27,6 +27,22 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void TokenCallsWorkBeforeTheKeyOrTokenExists()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(Key, false);
+            Assert.Null(RegistryUtils.GetRefreshToken());
+            RegistryUtils.DeleteRefreshToken();
+
+            byte[] token = Encryption.Encryption.EncryptAES("refresh-token");
+            RegistryUtils.StoreRefreshToken(token);
+            Assert.Equal(token, RegistryUtils.GetRefreshToken());
+
+            RegistryUtils.DeleteRefreshToken();
+            RegistryUtils.DeleteRefreshToken();
+            Assert.Null(RegistryUtils.GetRefreshToken());
+        }
+
+        [Fact]
         public void InstallPathIsRead()
         {
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Key, true))
