@@ -11,7 +11,7 @@ namespace Common
         public const int LEVEL_LOW = 0;
         public const int LEVEL_MED = 1;
         public const int LEVEL_HIGH = 2;
-        private static int _loggerLevel = 2;
+        private static int _loggerLevel = LEVEL_HIGH;
 
         private static readonly string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\zaltatro Virtual Office\\";
         private static string _logFileName = null;
@@ -89,10 +89,10 @@ namespace Common
                 string shown_type = string.Empty;
                 switch (type)
                 {
-                    case 0:
+                    case LEVEL_LOW:
                         shown_type = "ERROR";
                         break;
-                    case 1:
+                    case LEVEL_MED:
                         shown_type = "WARNING";
                         break;
                     default:
@@ -125,7 +125,7 @@ namespace Common
 
         private static void Error(object message)
         {
-            WriteEntry(message, 0);
+            WriteEntry(message, LEVEL_LOW);
         }
 
         public static void InitLog(string logFileName)
