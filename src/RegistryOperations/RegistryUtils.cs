@@ -9,10 +9,10 @@ namespace Common.RegistryOperations
         {
             using (var registryKey = Registry.LocalMachine.OpenSubKey(installedComponentsRegistryLocator))
             {
-                object refreshToken;
-                if (registryKey != null && ((refreshToken = registryKey.GetValue("UseTestGA")) != null))
+                object useTestGA;
+                if (registryKey != null && ((useTestGA = registryKey.GetValue("UseTestGA")) != null))
                 {
-                    return refreshToken.ToString() == "1";
+                    return useTestGA.ToString() == "1";
                 }
 
                 return false;
@@ -66,6 +66,6 @@ namespace Common.RegistryOperations
         readonly static string _root = "Software";
         static int[] processorVersions = { 32, 64 };
 
-        static string installedComponentsRegistryLocator = $@"{_root}\{@"zaltatro Virtual Office\Outlook"}";
+        static string installedComponentsRegistryLocator = $@"{_root}\{InstalledComponentsRegistryConstants.InstalledComponentsRegistryLocator}";
     }
 }
