@@ -98,14 +98,12 @@ namespace Common.Models
             _userInfo = userInfo;
             _logFileName = logFileName;
 
-            string fullname = $"{userInfo.FirstName} {userInfo.LastName}";
-            string extension = $"{userInfo.PbxName}.{userInfo.PbxExtension}";
             accountId = userInfo.AccountID;
             emailId = userInfo.Email;
             pbxId = userInfo.PbxName;
-            this.extension = userInfo.PbxExtension;
-            userId = extension;
-            this.fullName = fullname;
+            extension = userInfo.PbxExtension;
+            userId = $"{userInfo.PbxName}.{userInfo.PbxExtension}";
+            fullName = $"{userInfo.FirstName} {userInfo.LastName}";
             isLoggedIn = !string.IsNullOrEmpty(userInfo.AccountID);
         }
 
