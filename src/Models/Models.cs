@@ -179,7 +179,7 @@ namespace Common.Models
             meetingId = meetId;
 
             HttpWebRequest webRequest = null;
-            string uriFeedback = @base_uri + (isLoggedIn ? "/feedback" : "/public/feedback");
+            string uriFeedback = base_uri + (isLoggedIn ? "/feedback" : "/public/feedback");
             try
             {
                 var requestId = Tools.StripGUID(Guid.NewGuid());
@@ -208,11 +208,11 @@ namespace Common.Models
                 }
                 response = webRequest.GetResponse();
 
-                using (var responseStream1 = response.GetResponseStream())
+                using (var responseStream = response.GetResponseStream())
                 {
-                    using (var reader = new StreamReader(responseStream1))
+                    using (var reader = new StreamReader(responseStream))
                     {
-                        var result = reader.ReadToEnd();
+                        reader.ReadToEnd();
                     }
                 }
                 Logger.LogInfo("Success sending feedback");
